@@ -1,0 +1,98 @@
+using UnityEngine;
+
+namespace Agartha
+{
+    /// <summary>Holds a player still inside their own pocket until its terrain has collision below them.</summary>
+    internal static class SafetyHold
+    {
+        /// <summary>
+        /// After 20 s without ground the hold gives up, so the player is never frozen forever.
+        /// </summary>
+        private const float MaxHoldSeconds = 20f;
+
+        private static bool _holding;
+        private static Vector3 _holdPos;
+        private static float _holdStart;
+
+        private static int SolidMask => LayerMask.GetMask("Default", "static_solid", "Default_small", "piece", "terrain");
+
+        public static void Tick()
+        {
+            Player me = Player.m_localPlayer;
+            if (me == null)
+            {
+                return;
+            }
+
+            Vector3 pos = me.transform.position;
+            bool insidePocket = LocalPocket.TryGetOrigin(out Vector3 origin);
+
+            // Detection: high in the sky with no known origin, or inside our pocket volume.
+            bool inPocket = !insidePocket && pos.y > 4000f && !Physics.Raycast(pos + Vector3.up, Vector3.down, 1000f, SolidMask, QueryTriggerInteraction.Ignore);
+            inPocket = inPocket || (insidePocket && LocalPocket.IsInside(pos));
+            if (!inPocket)
+            {
+                _holding = false;
+                return;
+            }
+
+            RaycastHit hit = default;
+            // The ray starts 200 m above the origin and runs 600 m down, covering the whole pocket
+            // height.
+            bool groundLoaded = insidePocket
+                             && Physics.Raycast(new Vector3(pos.x, origin.y + 200f, pos.z), Vector3.down,
+                                                out hit, 600f, SolidMask, QueryTriggerInteraction.Ignore);
+
+            var rb = me.GetComponent<Rigidbody>();
+            if (!groundLoaded)
+            {
+                if (!_holding)
+                {
+                    _holding = true;
+                    _holdPos = pos;
+                    _holdStart = Time.time;
+                    Plugin.Log.LogInfo($"Safety hold: Agartha ground not loaded yet, holding player at {pos:F0}.");
+                }
+
+                if (Time.time - _holdStart > MaxHoldSeconds)
+                {
+                    // Give up and eject (nearest gate exit if we know our origin, else leave in place).
+                    _holding = false;
+                    Plugin.Log.LogWarning($"Safety hold timed out after {MaxHoldSeconds}s at {pos:F0}.");
+                    if (insidePocket)
+                    {
+                        // The origin sits 5000 m above its gate, so subtracting 5000 recovers the
+                        // gate position for the exit.
+                        me.TeleportTo(GateExit.Target(origin - new Vector3(0f, 5000f, 0f)), me.transform.rotation, distantTeleport: true);
+                    }
+                    return;
+                }
+
+                // Position is reset every frame and velocity zeroed so gravity cannot build up
+                // while the ground loads.
+                me.transform.position = _holdPos;
+                if (rb != null)
+                {
+                    rb.linearVelocity = Vector3.zero;
+                }
+                return;
+            }
+
+            if (_holding)
+            {
+                _holding = false;
+                // The player is snapped down only when floating more than 1 m above ground;
+                // someone already lower is not moved up.
+                if (pos.y > hit.point.y + 1f)
+                {
+                    me.transform.position = hit.point + Vector3.up * 0.5f;
+                }
+                if (rb != null)
+                {
+                    rb.linearVelocity = Vector3.zero;
+                }
+                Plugin.Log.LogInfo($"Safety hold released: ground at {hit.point:F0}.");
+            }
+        }
+    }
+}
