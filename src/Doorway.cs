@@ -7,8 +7,6 @@ namespace Agartha;
 
 // A stylized doorway: a tall, thin stone monolith that can be read from a
 // distance.
-public enum DoorKind { Descend, Ascend }
-
 internal class Doorway : MonoBehaviour, Hoverable, Interactable
 {
     private static readonly Vector3 DescendSize = new(4.4f, 12f, 0.8f);
