@@ -190,7 +190,7 @@ public class ClutterSystem : MonoBehaviour
 /// <summary>Keeps the instances it is given; the stand-in draws nothing.</summary>
 public class InstanceRenderer : MonoBehaviour
 {
-    public float m_lodMaxDistance = 30f;
+    public float m_lodMaxDistance = 50f;
     private List<(Vector3 position, Quaternion rotation, float scale)> m_instances = new List<(Vector3, Quaternion, float)>();
 
     public int InstanceCount => m_instances.Count;
