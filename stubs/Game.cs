@@ -91,12 +91,7 @@ public class RuneStone : MonoBehaviour, Hoverable, Interactable
     public string m_text = "";
     public List<RandomRuneText> m_randomTexts;
 
-    public class RandomRuneText
-    {
-        public string m_topic = "";
-        public string m_label = "";
-        public string m_text = "";
-    }
+    public class RandomRuneText { }
 
     public string GetHoverText() => Localization.instance.Localize(m_name + "\n[<color=yellow><b>$KEY_Use</b></color>] Read");
     public string GetHoverName() => m_name;
@@ -120,7 +115,7 @@ public class StaticPhysics : MonoBehaviour
     private void Awake() { }
 }
 
-public enum GlobalKeys { DungeonBuild, NoBuildCost }
+public enum GlobalKeys { DungeonBuild }
 
 public class SpawnArea : MonoBehaviour { }
 public class CreatureSpawner : MonoBehaviour { }

@@ -17,7 +17,6 @@ public class ZoneSystem : MonoBehaviour
     public List<ZoneVegetation> m_vegetation = new List<ZoneVegetation>();
     internal readonly List<(string name, GameObject prefab)> m_locations = new List<(string, GameObject)>();
     private readonly List<Placed> _placed = new List<Placed>();
-    private readonly HashSet<GlobalKeys> _globalKeys = new HashSet<GlobalKeys>();
 
     private class Placed
     {
@@ -74,8 +73,8 @@ public class ZoneSystem : MonoBehaviour
             ? hit.point.y : SurfaceHeight;
     }
 
-    public bool GetGlobalKey(GlobalKeys key) => _globalKeys.Contains(key);
-    public void SetGlobalKey(GlobalKeys key) => _globalKeys.Add(key);
+    /// <summary>The host's new world has no global key set.</summary>
+    public bool GetGlobalKey(GlobalKeys key) => false;
 
     /// <summary>
     /// At the end of each frame a placed location loads while the player is within LoadDistance of it
@@ -156,7 +155,7 @@ public class WorldGenerator
 public class Heightmap : MonoBehaviour
 {
     [Flags]
-    public enum Biome { None = 0, Meadows = 1, Swamp = 2, Mountain = 4, BlackForest = 8, Plains = 16, AshLands = 32, DeepNorth = 64, Ocean = 256, Mistlands = 512 }
+    public enum Biome { None = 0, Meadows = 1, BlackForest = 8, Plains = 16, DeepNorth = 64 }
 
     public bool m_isDistantLod;
 

@@ -99,13 +99,11 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
-        public Collider collider { get; internal set; }
     }
 
     public struct LayerMask
     {
-        private static readonly string[] Names = { "Default", "", "", "", "Water", "", "", "", "", "character", "piece", "terrain", "", "", "", "static_solid", "", "", "", "", "Default_small" };
+        private static readonly string[] Names = { "Default", "", "", "", "", "", "", "", "", "", "piece", "terrain", "", "", "", "static_solid", "", "", "", "", "Default_small" };
 
         public static int NameToLayer(string layerName) => Array.IndexOf(Names, layerName);
 
@@ -131,7 +129,7 @@ namespace UnityEngine
                 float? t = c.Hit(o, c.transform.InverseTransformPoint(origin + dir) - o, maxDistance);
                 if (t == null || t.Value >= best) continue;
                 best = t.Value;
-                hitInfo = new RaycastHit { point = origin + dir * best, distance = best, collider = c };
+                hitInfo = new RaycastHit { point = origin + dir * best };
             }
             return best < float.MaxValue;
         }

@@ -8,8 +8,8 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
-    public enum RenderQueue { Background = 1000, Geometry = 2000, AlphaTest = 2450, Transparent = 3000, Overlay = 4000 }
+    public enum ShadowCastingMode { Off, On }
+    public enum RenderQueue { Geometry = 2000, Transparent = 3000 }
     public enum IndexFormat { UInt16, UInt32 }
 }
 
@@ -160,7 +160,6 @@ namespace UnityEngine
         public void SetTexture(string property, Texture value) => _props[property] = value;
         public Texture GetTexture(string property) => _props.TryGetValue(property, out object v) ? v as Texture : null;
         public void SetColor(string property, Color value) => _props[property] = value;
-        public Color GetColor(string property) => _props.TryGetValue(property, out object v) && v is Color c ? c : default;
         public void EnableKeyword(string keyword) => _keywords.Add(keyword);
     }
 
