@@ -157,9 +157,7 @@ public class Heightmap : MonoBehaviour
     [Flags]
     public enum Biome { None = 0, Meadows = 1, BlackForest = 8, Plains = 16, DeepNorth = 64 }
 
-    public bool m_isDistantLod;
-
-    public bool IsDistantLod => m_isDistantLod;
+    public bool IsDistantLod { get; set; }
 
     /// <summary>The stand-in's vertex colour for a biome: its flag bits in red and green.</summary>
     public static Color32 GetBiomeColor(Biome biome) => new Color32((byte)((int)biome & 0xFF), (byte)((int)biome >> 8), 0, 255);

@@ -80,7 +80,7 @@ public static class VanillaWorld
         {
             var chunk = new GameObject(name);
             chunk.transform.position = new Vector3(0f, ZoneSystem.SurfaceHeight, 0f);
-            chunk.AddComponent<Heightmap>().m_isDistantLod = distant;
+            chunk.AddComponent<Heightmap>().IsDistantLod = distant;
             chunk.AddComponent<MeshRenderer>().sharedMaterial = terrainMaterial;
             var block = new MaterialPropertyBlock();
             block.SetFloat("_ChunkSeed", distant ? 0f : seed);
