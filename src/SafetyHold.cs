@@ -11,6 +11,7 @@ namespace Agartha
         private const float MaxHoldSeconds = 20f;
 
         private static bool _holding;
+        private static bool _gaveUp;
         private static Vector3 _holdPos;
         private static float _holdStart;
 
@@ -33,6 +34,7 @@ namespace Agartha
             if (!inPocket)
             {
                 _holding = false;
+                _gaveUp = false;
                 return;
             }
 
@@ -44,7 +46,8 @@ namespace Agartha
                                                 out hit, 600f, SolidMask, QueryTriggerInteraction.Ignore);
 
             var rb = me.GetComponent<Rigidbody>();
-            if (!groundLoaded)
+            // Once the hold has given up, it starts again only after the player has left this volume.
+            if (!groundLoaded && !_gaveUp)
             {
                 if (!_holding)
                 {
@@ -58,6 +61,7 @@ namespace Agartha
                 {
                     // Give up and eject (nearest gate exit if we know our origin, else leave in place).
                     _holding = false;
+                    _gaveUp = true;
                     Plugin.Log.LogWarning($"Safety hold timed out after {MaxHoldSeconds}s at {pos:F0}.");
                     if (insidePocket)
                     {

@@ -64,6 +64,21 @@ namespace Agartha.Tests
         }
 
         [Fact]
+        public void WithNoKnownGateTheHoldGivesUpOnceAndLetsThePlayerMove()
+        {
+            _ = FirstStart;
+            // A world made without the location: no gate, so no pocket origin is known.
+            VanillaWorld.Build(42, false);
+            Jotunn.Managers.ZoneManager.VanillaLocationsAvailable();
+            Run("wait 5", "devcommands", "goto 0 4500 0");
+            string log = Run("wait 21");
+            Assert.Contains("Safety hold timed out after 20s at (0, 4500, 0).", log);
+            log = Run("goto 10 4500 0", "wait 2");
+            Assert.DoesNotContain("Safety hold:", log);
+            Near(new Vector3(10f, 4500f, 0f), PlayerPos);
+        }
+
+        [Fact]
         public void PocketVolumeIsARadius150CylinderFrom300mBelowItsOrigin()
         {
             New();
