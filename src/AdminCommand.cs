@@ -1,4 +1,3 @@
-using System;
 using Jotunn.Entities;
 
 namespace Agartha

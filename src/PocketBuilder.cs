@@ -139,7 +139,7 @@ namespace Agartha
             var mesh = new Mesh
             {
                 name = "Agartha_Ground",
-                indexFormat = UnityEngine.Rendering.IndexFormat.UInt32
+                indexFormat = IndexFormat.UInt32
             };
             mesh.vertices = data.Vertices.Select(p => new Vector3(p.X, p.Y, p.Z)).ToArray();
             mesh.uv = data.U.Select((u, i) => new Vector2(u, data.V[i])).ToArray();

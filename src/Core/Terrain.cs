@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Agartha.Core
 {
@@ -193,7 +192,7 @@ namespace Agartha.Core
         }
 
         private static bool InsideDisc(Point3 p)
-            => p.X * p.X + p.Z * p.Z <= (float)AgarthaLayout.GroundRadius * AgarthaLayout.GroundRadius;
+            => p.X * p.X + p.Z * p.Z <= AgarthaLayout.GroundRadius * AgarthaLayout.GroundRadius;
 
         private static float Clamp01(float v) => v < 0f ? 0f : (v > 1f ? 1f : v);
     }
