@@ -1,3 +1,4 @@
+using Agartha.Core;
 using UnityEngine;
 
 namespace Agartha;
@@ -10,15 +11,15 @@ namespace Agartha;
 internal static class TerrainCache
 {
     private static int _seed;
-    private static Agartha.Core.PocketTerrain _terrain;
+    private static PocketTerrain _terrain;
 
-    public static Agartha.Core.PocketTerrain Get(int seed)
+    public static PocketTerrain Get(int seed)
     {
         // A null terrain or a different seed rebuilds it; otherwise the same instance is reused.
         if (_terrain == null || _seed != seed)
         {
             _seed = seed;
-            _terrain = new Agartha.Core.PocketTerrain(seed);
+            _terrain = new PocketTerrain(seed);
         }
         return _terrain;
     }
@@ -29,12 +30,12 @@ internal static class Arrival
     /// <summary>
     /// Null while no WorldGenerator exists, for example before a world is loaded.
     /// </summary>
-    public static Agartha.Core.PocketTerrain Terrain
+    public static PocketTerrain Terrain
         => WorldGenerator.instance == null ? null : TerrainCache.Get(WorldGenerator.instance.GetSeed());
 
     public static Vector3 InsideTarget(Vector3 gatePos)
     {
-        Agartha.Core.PocketTerrain t = Terrain;
+        PocketTerrain t = Terrain;
         // The arrival point is 20 m south of the pocket centre, at local (0, h, -20).
         float h = t != null ? t.ArrivalHeight(0f, -20f) : 15f; // default when no generator is around
         return GateLocation.InteriorOrigin(gatePos) + new Vector3(0f, h, -20f);

@@ -1,3 +1,4 @@
+using Agartha.Core;
 using System.Linq;
 using UnityEngine;
 
@@ -9,7 +10,7 @@ namespace Agartha;
 // instances on the pocket terrain.
 internal static class GrassBuilder
 {
-    public static void Build(Transform interior, Agartha.Core.PocketTerrain terrain, int seed)
+    public static void Build(Transform interior, PocketTerrain terrain, int seed)
     {
         ClutterSystem cs = ClutterSystem.instance;
         if (cs == null) { Plugin.WarnOnce("clutter", "ClutterSystem missing; Agartha has no grass."); return; }
@@ -43,7 +44,7 @@ internal static class GrassBuilder
                 bool highCenter = centerExpr * centerExpr + centerExprZ * centerExprZ < 470.40002f;
                 foreach (var type in types)
                 {
-                    int count = Agartha.Core.GrassMath.AmountPerPatch(type.m_amount, cs.m_amountScale, cs.m_grassPatchSize, patch, 1.5f, highCenter);
+                    int count = GrassMath.AmountPerPatch(type.m_amount, cs.m_amountScale, cs.m_grassPatchSize, patch, 1.5f, highCenter);
                     if (count <= 0) continue;
                     InstanceRenderer patchIr = null;
                     int placed = 0;

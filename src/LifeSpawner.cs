@@ -1,3 +1,4 @@
+using Agartha.Core;
 using System.Linq;
 using UnityEngine;
 
@@ -35,7 +36,7 @@ internal class LifeSpawner : MonoBehaviour
         if (zdo.GetBool(FlagKey, false)) { _done = true; return; } // already spawned in a previous session
         if (!znv.IsOwner()) return;                                 // owner only (see class summary)
 
-        Agartha.Core.PocketTerrain t = Arrival.Terrain;
+        PocketTerrain t = Arrival.Terrain;
         if (t == null) return;
 
         // The flag is set before spawning, so a failure partway through never leads to a second
@@ -47,14 +48,14 @@ internal class LifeSpawner : MonoBehaviour
     }
 
     // Positions are in the pocket's local space.
-    private int Spawn(Agartha.Core.PocketTerrain t)
+    private int Spawn(PocketTerrain t)
     {
         // The seed fixes the scatter order, but the spawned objects persist as ordinary network
         // objects.
         System.Random rng = new(WorldGenerator.instance.GetSeed() ^ 0x4C1FE);
         // Clearings are kept free around (0, 45) with radius 32 and around (0, -23) with radius
         // 16; the arrival point at z -20 lies in the second.
-        var clearings = new[] { new Agartha.Core.Disc(0f, 45f, 32f), new Agartha.Core.Disc(0f, -23f, 16f) };
+        var clearings = new[] { new Disc(0f, 45f, 32f), new Disc(0f, -23f, 16f) };
         const float halfExtent = 119f;
 
         var picks = ZoneSystem.instance.m_vegetation
@@ -75,14 +76,14 @@ internal class LifeSpawner : MonoBehaviour
             plannedInstances[i] = Mathf.RoundToInt(plannedPoints[i] * averageGroup);
         }
         // Planned instances are shared out from a total of 600.
-        budget = Agartha.Core.VegetationBudget.Share(plannedInstances, 600);
+        budget = VegetationBudget.Share(plannedInstances, 600);
         int placed = 0;
         for (int k = 0; k < picks.Count; k++)
         {
             ZoneSystem.ZoneVegetation vz = picks[k];
             int emitted = 0;
             // One clustered draw per group point; collisions stay stochastic.
-            foreach (var (x, z) in Agartha.Core.Scatter.Points(rng.Next(), plannedPoints[k], halfExtent, clearings))
+            foreach (var (x, z) in Scatter.Points(rng.Next(), plannedPoints[k], halfExtent, clearings))
             {
                 // budget[k] caps each prefab, even if its groups would produce more.
                 if (emitted >= budget[k]) break;
