@@ -37,7 +37,7 @@ internal static class Arrival
     {
         PocketTerrain t = Terrain;
         // The arrival point is 20 m south of the pocket centre, at local (0, h, -20).
-        float h = t != null ? t.ArrivalHeight(0f, -20f) : 15f; // default when no generator is around
-        return GateLocation.InteriorOrigin(gatePos) + new Vector3(0f, h, -20f);
+        float h = t != null ? t.ArrivalHeight(AgarthaLayout.ArrivalX, AgarthaLayout.ArrivalZ) : 15f; // default when no generator is around
+        return GateLocation.InteriorOrigin(gatePos) + new Vector3(AgarthaLayout.ArrivalX, h, AgarthaLayout.ArrivalZ);
     }
 }

@@ -1,3 +1,4 @@
+using Agartha.Core;
 using Jotunn.Configs;
 using Jotunn.Entities;
 using Jotunn.Managers;
@@ -35,8 +36,8 @@ internal static class GateLocation
         // Pocket root with the builder that fills it.
         GameObject interior = new("Interior");
         interior.transform.SetParent(container.transform, false);
-        // Must match InteriorOrigin's 5000 m offset, or arrivals miss the built pocket.
-        interior.transform.localPosition = new Vector3(0f, 5000f, 0f);
+        // Must match InteriorOrigin's offset, or arrivals miss the built pocket.
+        interior.transform.localPosition = new Vector3(0f, AgarthaLayout.InteriorHeight, 0f);
         interior.AddComponent<PocketBuilder>();
 
         // One gate per world, in the Deep North.
@@ -86,5 +87,5 @@ internal static class GateLocation
 
     // Interior pocket root for a gate's surface position.
     public static Vector3 InteriorOrigin(Vector3 gatePos)
-        => gatePos + new Vector3(0f, 5000f, 0f);
+        => gatePos + new Vector3(0f, AgarthaLayout.InteriorHeight, 0f);
 }

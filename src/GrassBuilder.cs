@@ -25,7 +25,7 @@ internal static class GrassBuilder
 
         // Seeded from the world seed, so every client places the same grass.
         var rng = new System.Random(seed ^ 0x6A55);
-        const float patch = 16f;
+        const float patch = AgarthaLayout.GrassPatch;
         // Radius of the grassed disc.
         const float halfExtent = 123f;
 
@@ -44,7 +44,7 @@ internal static class GrassBuilder
                 bool highCenter = centerExpr * centerExpr + centerExprZ * centerExprZ < 470.40002f;
                 foreach (var type in types)
                 {
-                    int count = GrassMath.AmountPerPatch(type.m_amount, cs.m_amountScale, cs.m_grassPatchSize, patch, 1.5f, highCenter);
+                    int count = GrassMath.AmountPerPatch(type.m_amount, cs.m_amountScale, cs.m_grassPatchSize, patch, AgarthaLayout.GrassDensity, highCenter);
                     if (count <= 0) continue;
                     InstanceRenderer patchIr = null;
                     int placed = 0;
@@ -56,7 +56,7 @@ internal static class GrassBuilder
                         if (lx * lx + lz * lz > halfExtent * halfExtent) continue;
                         // A new renderer is started every 1000 instances, so one patch can have
                         // several renderers.
-                        if (patchIr == null || placed >= 1000)
+                        if (patchIr == null || placed >= AgarthaLayout.MaxGrassPerRenderer)
                         {
                             placed = 0;
                             // The renderer sits at the patch center.

@@ -55,7 +55,7 @@ internal class LifeSpawner : MonoBehaviour
         System.Random rng = new(WorldGenerator.instance.GetSeed() ^ 0x4C1FE);
         // Clearings are kept free around (0, 45) with radius 32 and around (0, -23) with radius
         // 16; the arrival point at z -20 lies in the second.
-        var clearings = new[] { new Disc(0f, 45f, 32f), new Disc(0f, -23f, 16f) };
+        var clearings = new[] { new Disc(AgarthaLayout.ShamballaX, AgarthaLayout.ShamballaZ, 32f), new Disc(AgarthaLayout.ArrivalX, AgarthaLayout.ArrivalPadZ, 16f) };
         const float halfExtent = 119f;
 
         var picks = ZoneSystem.instance.m_vegetation
@@ -71,12 +71,12 @@ internal class LifeSpawner : MonoBehaviour
             var v = picks[i];
             float densityPerRing = v.m_min + (float)rng.NextDouble() * (v.m_max - v.m_min);
             // Group points first, then the instance count they expand to.
-            plannedPoints[i] = Mathf.RoundToInt(densityPerRing * 12f / 4f);
+            plannedPoints[i] = Mathf.RoundToInt(densityPerRing * AgarthaLayout.VegetationZones / 4f);
             float averageGroup = (Mathf.Max(1, v.m_groupSizeMin) + Mathf.Max(1, v.m_groupSizeMax)) / 2f;
             plannedInstances[i] = Mathf.RoundToInt(plannedPoints[i] * averageGroup);
         }
         // Planned instances are shared out from a total of 600.
-        budget = VegetationBudget.Share(plannedInstances, 600);
+        budget = VegetationBudget.Share(plannedInstances, AgarthaLayout.VegetationCap);
         int placed = 0;
         for (int k = 0; k < picks.Count; k++)
         {

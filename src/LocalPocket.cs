@@ -1,3 +1,4 @@
+using Agartha.Core;
 using UnityEngine;
 
 namespace Agartha
@@ -33,7 +34,7 @@ namespace Agartha
             // A cylinder: radius 150 around the origin, from 300 m below it upwards with no top
             // limit.
             bool inside = pos.y > origin.y - 300f
-                          && new Vector2(pos.x - origin.x, pos.z - origin.z).magnitude < 150f;
+                          && new Vector2(pos.x - origin.x, pos.z - origin.z).magnitude < AgarthaLayout.DomeRadius;
             return inside;
         }
     }

@@ -23,8 +23,8 @@ namespace Agartha
 
             // The return door sits 26 m south of centre, lifted to the terrain height there so it
             // rests on the ground.
-            float doorY = terrain.Height(0f, -26f);
-            Doorway.CreateDoor(transform, new Vector3(0f, doorY, -26f), DoorKind.Ascend);
+            float doorY = terrain.Height(AgarthaLayout.AscendDoorX, AgarthaLayout.AscendDoorZ);
+            Doorway.CreateDoor(transform, new Vector3(AgarthaLayout.AscendDoorX, doorY, AgarthaLayout.AscendDoorZ), DoorKind.Ascend);
 
             BuildWall();
             BuildDome();
@@ -50,11 +50,11 @@ namespace Agartha
                 // Wall runs from y -10 to 100, so it reaches below the ground and above most
                 // jumps.
                 float a = i * Mathf.PI * 2f / segments;
-                float cx = Mathf.Cos(a) * 125f;
-                float cz = Mathf.Sin(a) * 125f;
+                float cx = Mathf.Cos(a) * AgarthaLayout.GroundRadius;
+                float cz = Mathf.Sin(a) * AgarthaLayout.GroundRadius;
 
                 vertices[i * 2] = new Vector3(cx, -10f, cz);
-                vertices[i * 2 + 1] = new Vector3(cx, 100f, cz);
+                vertices[i * 2 + 1] = new Vector3(cx, AgarthaLayout.WallHeight, cz);
 
                 // The modulo closes the ring: the last segment joins back to vertex pair 0.
                 int i0 = i * 2, i1 = (i + 1) % segments * 2;
@@ -85,7 +85,7 @@ namespace Agartha
             go.transform.SetParent(transform, false);
             // The Unity sphere has radius 0.5, so scale 300 gives radius 150, just outside the 125
             // m wall.
-            go.transform.localScale = Vector3.one * 150f * 2f;
+            go.transform.localScale = Vector3.one * AgarthaLayout.DomeRadius * 2f;
 
             // A copy is edited, so the shared built-in sphere mesh used elsewhere is left
             // unchanged.
@@ -115,7 +115,7 @@ namespace Agartha
         {
             var sun = new GameObject("InnerSun");
             sun.transform.SetParent(transform, false);
-            sun.transform.localPosition = new Vector3(0f, 90f, 0f);
+            sun.transform.localPosition = new Vector3(0f, AgarthaLayout.SunHeight, 0f);
 
             SunGlow.Attach(sun.transform);
 

@@ -1,3 +1,4 @@
+using Agartha.Core;
 using UnityEngine;
 
 namespace Agartha
@@ -65,9 +66,9 @@ namespace Agartha
                     Plugin.Log.LogWarning($"Safety hold timed out after {MaxHoldSeconds}s at {pos:F0}.");
                     if (insidePocket)
                     {
-                        // The origin sits 5000 m above its gate, so subtracting 5000 recovers the
+                        // The origin sits InteriorHeight above its gate, so subtracting it recovers the
                         // gate position for the exit.
-                        me.TeleportTo(GateExit.Target(origin - new Vector3(0f, 5000f, 0f)), me.transform.rotation, distantTeleport: true);
+                        me.TeleportTo(GateExit.Target(origin - new Vector3(0f, AgarthaLayout.InteriorHeight, 0f)), me.transform.rotation, distantTeleport: true);
                     }
                     return;
                 }

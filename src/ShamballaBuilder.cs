@@ -12,7 +12,7 @@ namespace Agartha
             city.transform.SetParent(interior, false);
             // City centre: 45 m north of the pocket centre and 4 m up; all pieces below use this
             // local frame.
-            city.transform.localPosition = new Vector3(0f, 4f, 45f);
+            city.transform.localPosition = new Vector3(AgarthaLayout.ShamballaX, AgarthaLayout.PlazaHeight, AgarthaLayout.ShamballaZ);
 
             int placed = 0;
             foreach (RuinPiece p in ShamballaLayout.Pieces)
