@@ -37,14 +37,13 @@ internal static class GrassBuilder
             {
                 float cx = x0 + patch / 2f, cz = z0 + patch / 2f;
                 if (cx * cx + cz * cz > halfExtent * halfExtent) continue; // Circular grass boundary.
-                float centerExpr = cx;
-                float centerExprZ = cz - 45f;
-                // Marks patches whose centre lies within about 21.7 m of (0, 45), since 470.4 is
-                // about 21.7 squared; the flag is passed to AmountPerPatch.
-                bool highCenter = centerExpr * centerExpr + centerExprZ * centerExprZ < 470.40002f;
+                float dx = cx - AgarthaLayout.ShamballaX, dz = cz - AgarthaLayout.ShamballaZ;
+                // Patches whose centre lies in the plaza's inner part (within 60% of its squared
+                // radius, about 21.7 m) get AmountPerPatch's softened plaza amount.
+                bool inPlaza = dx * dx + dz * dz < AgarthaLayout.ShamballaRadius * AgarthaLayout.ShamballaRadius * 0.6f;
                 foreach (var type in types)
                 {
-                    int count = GrassMath.AmountPerPatch(type.m_amount, cs.m_amountScale, cs.m_grassPatchSize, patch, AgarthaLayout.GrassDensity, highCenter);
+                    int count = GrassMath.AmountPerPatch(type.m_amount, cs.m_amountScale, cs.m_grassPatchSize, patch, AgarthaLayout.GrassDensity, inPlaza);
                     if (count <= 0) continue;
                     InstanceRenderer patchIr = null;
                     int placed = 0;
