@@ -27,11 +27,11 @@ namespace Agartha
             }
 
             Vector3 pos = me.transform.position;
-            bool insidePocket = LocalPocket.TryGetOrigin(out Vector3 origin);
+            bool originKnown = LocalPocket.TryGetOrigin(out Vector3 origin);
 
             // Detection: high in the sky with no known origin, or inside our pocket volume.
-            bool inPocket = !insidePocket && pos.y > 4000f && !Physics.Raycast(pos + Vector3.up, Vector3.down, 1000f, SolidMask, QueryTriggerInteraction.Ignore);
-            inPocket = inPocket || (insidePocket && LocalPocket.IsInside(pos));
+            bool inPocket = !originKnown && pos.y > 4000f && !Physics.Raycast(pos + Vector3.up, Vector3.down, 1000f, SolidMask, QueryTriggerInteraction.Ignore);
+            inPocket = inPocket || (originKnown && LocalPocket.IsInside(pos));
             if (!inPocket)
             {
                 _holding = false;
@@ -42,7 +42,7 @@ namespace Agartha
             RaycastHit hit = default;
             // The ray starts 200 m above the origin and runs 600 m down, covering the whole pocket
             // height.
-            bool groundLoaded = insidePocket
+            bool groundLoaded = originKnown
                              && Physics.Raycast(new Vector3(pos.x, origin.y + 200f, pos.z), Vector3.down,
                                                 out hit, 600f, SolidMask, QueryTriggerInteraction.Ignore);
 
@@ -64,7 +64,7 @@ namespace Agartha
                     _holding = false;
                     _gaveUp = true;
                     Plugin.Log.LogWarning($"Safety hold timed out after {MaxHoldSeconds}s at {pos:F0}.");
-                    if (insidePocket)
+                    if (originKnown)
                     {
                         // The origin sits InteriorHeight above its gate, so subtracting it recovers the
                         // gate position for the exit.
