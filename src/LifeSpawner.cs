@@ -65,7 +65,7 @@ internal class LifeSpawner : MonoBehaviour
             .Where(v => (v.m_biome & (Heightmap.Biome.Meadows | Heightmap.Biome.BlackForest)) != 0)
             .Where(v => !v.m_snapToWater && v.m_minAltitude <= Altitude && v.m_maxAltitude >= Altitude)
             .ToList();
-        int[] plannedPoints = new int[picks.Count], plannedInstances = new int[picks.Count], budget;
+        int[] plannedPoints = new int[picks.Count], plannedInstances = new int[picks.Count];
         for (int i = 0; i < picks.Count; i++)
         {
             var v = picks[i];
@@ -76,7 +76,7 @@ internal class LifeSpawner : MonoBehaviour
             plannedInstances[i] = Mathf.RoundToInt(plannedPoints[i] * averageGroup);
         }
         // Planned instances are shared out from a total of 600.
-        budget = VegetationBudget.Share(plannedInstances, AgarthaLayout.VegetationCap);
+        int[] budget = VegetationBudget.Share(plannedInstances, AgarthaLayout.VegetationCap);
         int placed = 0;
         for (int k = 0; k < picks.Count; k++)
         {

@@ -12,11 +12,11 @@ namespace Agartha
     internal class SunGlow : MonoBehaviour
     {
         private static readonly Color Warm = new Color(1f, 0.86f, 0.6f, 1f);
+        private const string SourceEffect = "vfx_swamp_mist";                   // soft round puff
+        private const float Size = 40f;                                        // world diameter of the glow quad
         /// <summary>
         /// The first value found is cached, and so is a failed search; the scan never repeats.
         /// </summary>
-        private const string SourceEffect = "vfx_swamp_mist";                   // soft round puff
-        private const float Size = 40f;                                        // world diameter of the glow quad
         private static Material s_material;
         private static bool s_searched;
 
