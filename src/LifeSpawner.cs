@@ -69,9 +69,9 @@ internal class LifeSpawner : MonoBehaviour
         for (int i = 0; i < picks.Count; i++)
         {
             var v = picks[i];
-            float densityPerRing = v.m_min + (float)rng.NextDouble() * (v.m_max - v.m_min);
+            float amountPerZone = v.m_min + (float)rng.NextDouble() * (v.m_max - v.m_min);
             // Group points first, then the instance count they expand to.
-            plannedPoints[i] = Mathf.RoundToInt(densityPerRing * AgarthaLayout.VegetationZones / 4f);
+            plannedPoints[i] = Mathf.RoundToInt(amountPerZone * AgarthaLayout.VegetationZones / 4f);
             float averageGroup = (Mathf.Max(1, v.m_groupSizeMin) + Mathf.Max(1, v.m_groupSizeMax)) / 2f;
             plannedInstances[i] = Mathf.RoundToInt(plannedPoints[i] * averageGroup);
         }
